@@ -1,0 +1,8 @@
+namespace WOP.Example
+{
+    using System.Windows;
+
+    public partial class App : Application
+    {
+    }
+}
