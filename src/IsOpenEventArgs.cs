@@ -12,7 +12,7 @@ namespace WOP
             : base(key)
         {
             this.IsOpen = false;
-            // The handler ignores Index; the answer covers only single-instance keys.
+            // The handler answers for the instance at Index of a multiple-instance key.
             this.Index = index;
         }
         public bool IsOpen

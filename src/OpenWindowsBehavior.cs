@@ -35,6 +35,11 @@ namespace WOP
         /// </summary>
         private readonly List<int> m_windowShowAsDialogs;
         private WeakReference m_wrParentWindow;
+        /// <summary>
+        /// Index that OnOpenWindowRequest gave the window it showed modelessly, for the manager's
+        /// show request; -1 for a single-instance key.
+        /// </summary>
+        private int m_shownIndex;
         private readonly CommandBinding m_showCommandBindings;
         private readonly CommandBinding m_showDialogCommandBindings;
         private readonly CommandBinding m_closeCommandBindings;
@@ -235,14 +240,19 @@ namespace WOP
 
         private void OnManagerIsOpenRequest(object sender, IsOpenEventArgs e)
         {
-            // Only single-instance keys are checked; a multi-instance key always reads as not
-            // open.
-            e.IsOpen = m_singleWindows.ContainsKey(e.Key);
+            // A single-instance key has no index. For a multiple-instance key the index must be
+            // in the list: IsOpen(key) asks with index 0, which is there while any instance is
+            // open, and a negative index also means any instance.
+            e.IsOpen = m_singleWindows.ContainsKey(e.Key)
+                || (m_multiWindows.ContainsKey(e.Key) && e.Index < m_multiWindows[e.Key].Count);
         }
 
         private void OnManagerShowRequest(object sender, ShowOperationEventArgs e)
         {
+            // Stays -1 when nothing opens.
+            m_shownIndex = -1;
             this.OnOpenWindowRequest(e.Key, false, e.DataContext);
+            e.Index = m_shownIndex;
         }
 
         private void OnManagerShowDialogRequest(object sender, ShowOperationEventArgs e)
@@ -305,12 +315,11 @@ namespace WOP
                 return;
             }
 
-            // No return after this branch, so the window that raised the command is closed as
-            // well.
             CloseWindowByPositionParameter parameterByPosition = e.Parameter as CloseWindowByPositionParameter;
             if (parameterByPosition != null)
             {
                 this.OnCloseWindowRequest(parameterByPosition.Key, parameterByPosition.InListPosition);
+                return;
             }
             // Falls back to closing the window that contains the command source.
             Window source = Window.GetWindow(e.OriginalSource as DependencyObject);
@@ -511,6 +520,8 @@ namespace WOP
                 return window.ShowDialog();
             }
             window.Show();
+            // Set after Show, so a window opened while this one shows does not overwrite it.
+            m_shownIndex = index;
             return null;
         }
 
