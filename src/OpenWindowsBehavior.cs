@@ -608,6 +608,9 @@ namespace WOP
         protected override void OnAttached()
         {
             base.OnAttached();
+            // Subscribes again after a detach released the manager; removing first keeps one
+            // subscription when the constructor's is still in place.
+            RegisterWindowsOperationManager(WindowsOperationManager as IWindowHandler, WindowsOperationManager as IWindowHandler);
             // The parent window resolves only after load, so setup waits for Loaded when needed.
             if (!this.AssociatedObject.IsLoaded)
             {
@@ -653,6 +656,8 @@ namespace WOP
             // Releases the manager and definitions bindings so the behavior no longer follows the
             // data source.
             BindingOperations.ClearAllBindings(this);
+            // After the bindings are cleared, so that the manager they leave is the one released.
+            RegisterWindowsOperationManager(null, WindowsOperationManager as IWindowHandler);
             if (window != null)
             {
                 window.Closed -= this.OnParentWindowClosed;

@@ -112,8 +112,13 @@ namespace WOP
             PropertyInfo targetPropertyInfo = target.GetType().GetProperty(this.PropertyName);
             ValidateTargetProperty(targetPropertyInfo);
 
-            // ap.DataContext is dereferenced without a check, so a closed or posted window with a
-            // null data context throws here.
+            // A closed or posted window with no data context has nothing to copy.
+            if (ap.DataContext == null)
+            {
+                Trace.WriteLine("Window data context for SetFromWindowDataContextAction action is not set.");
+                return;
+            }
+
             PropertyInfo sourcePropertyInfo = ap.DataContext.GetType().GetProperty(WindowDataContextProperty);            
             ValidateSourceProperty(sourcePropertyInfo);
 

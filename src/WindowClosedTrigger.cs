@@ -29,9 +29,8 @@ namespace WOP
         public WindowClosedTrigger()
         {
             // This subscribes to the manager current at construction time, normally Default. Later
-            // assignments move the subscription through OnWindowsOperationManagerChanged. There is
-            // no unsubscribe when the trigger is detached, and the manager's event keeps the
-            // trigger alive.
+            // assignments move the subscription through OnWindowsOperationManagerChanged. Detaching
+            // unsubscribes, so the manager's event does not keep the trigger alive.
             RegisterWindowsOperationManager(WindowsOperationManager, null);
         }
 
@@ -58,6 +57,19 @@ namespace WOP
         {
             get { return (IWindowOperationManager)GetValue(WindowsOperationManagerProperty); }
             set { SetValue(WindowsOperationManagerProperty, value); }
+        }
+
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            // Removing first keeps one subscription when the constructor's is still in place.
+            RegisterWindowsOperationManager(WindowsOperationManager, WindowsOperationManager);
+        }
+
+        protected override void OnDetaching()
+        {
+            RegisterWindowsOperationManager(null, WindowsOperationManager);
+            base.OnDetaching();
         }
 
         private static void OnWindowsOperationManagerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -43,6 +43,19 @@ namespace WOP
             set { SetValue(WindowsOperationManagerProperty, value); }
         }
 
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            // Removing first keeps one subscription when the constructor's is still in place.
+            RegisterWindowsOperationManager(WindowsOperationManager, WindowsOperationManager);
+        }
+
+        protected override void OnDetaching()
+        {
+            RegisterWindowsOperationManager(null, WindowsOperationManager);
+            base.OnDetaching();
+        }
+
         private static void OnWindowsOperationManagerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             WindowPostTrigger wpt = (WindowPostTrigger)d;
