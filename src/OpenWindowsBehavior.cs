@@ -507,16 +507,16 @@ namespace WOP
                 m_singleWindows.Add(key, new WeakReference(window));
             }
 
-            int hashCOde = window.GetHashCode();
+            int hashCode = window.GetHashCode();
 
             // Registered before ShowDialog blocks, so the window is known to the commands and the
             // close handler while modal.
-            m_windowHashCodes.Add(hashCOde, key);
+            m_windowHashCodes.Add(hashCode, key);
             // Shown is reported before display, because a modal call returns only after the close.
             CallShowCallback(key, index);
             if (modal)
             {
-                m_windowShowAsDialogs.Add(hashCOde);
+                m_windowShowAsDialogs.Add(hashCode);
                 return window.ShowDialog();
             }
             window.Show();
