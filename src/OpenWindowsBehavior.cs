@@ -448,7 +448,7 @@ namespace WOP
             WindowDefinition def = this.WindowDefinitions.FirstOrDefault(item => item.Key == key);
 
             // A single-instance key that is already open is ignored rather than reopened.
-            if (def == null || m_singleWindows.ContainsKey(key) == true)
+            if (def == null || m_singleWindows.ContainsKey(key))
                 return null;
 
             // Type falls back to DefaultType, which is Window unless set.
@@ -557,7 +557,7 @@ namespace WOP
             int index = -1;
             Window window = (Window)sender;
             // Detaches so the behavior no longer holds the closed window through its event.
-            window.Closed -= new EventHandler(OnWindowClosed);
+            window.Closed -= OnWindowClosed;
             this.UnRegisterCommandBindings(window);
             int hashCode = window.GetHashCode();
             string key = m_windowHashCodes[hashCode];
